@@ -15,6 +15,8 @@ using BundleGUI.ViewModels;
 using BundleGUI.Views;
 using BundleGUI.helpers;
 
+[assembly: BootstrapperApplication(typeof(BundleGUI.MainBA))]
+
 namespace BundleGUI
 {
     /// <summary>
@@ -174,6 +176,7 @@ namespace BundleGUI
             }
             else if (Model.Command.Display == Display.None)
             {
+                ConsoleHelper.Attach();
                 // Silent runs still create and show the window, only hidden. Any other Display
                 // value shows nothing.
                 View.ShowInTaskbar = false;
@@ -183,6 +186,11 @@ namespace BundleGUI
 
             // Blocks until the dispatcher shuts down; only then is Model.Result handed to Quit.
             Dispatcher.Run();
+
+            if (Model.Command.Display == Display.None)
+            {
+                ConsoleHelper.Free();
+            }
 
             Engine.Quit(Model.Result);
         }

@@ -26,7 +26,7 @@ namespace AipUninstaller
                     uninstallString = quietUninstallVal;
                 }
 
-                if (args.Length != 0)
+                if (args.Length != 0 && !String.IsNullOrEmpty(uninstallString))
                 {
                     // Every "/s" or "/S" is stripped from the joined options, including inside
                     // other options, so it never reaches the uninstaller.

@@ -36,13 +36,8 @@ namespace HyperBootPacks
                 // left in place.
                 if (File.Exists(sourcePath))
                 {
-                    // An existing copy is removed first because File.Copy without overwrite throws
-                    // when the destination exists.
-                    if (File.Exists(destPath))
-                    {
-                        File.Delete(destPath);
-                    }
-                    File.Copy(sourcePath, destPath);
+                    // An existing copy is overwritten.
+                    File.Copy(sourcePath, destPath, true);
                 }
 
             }

@@ -18,6 +18,8 @@ namespace BundleGUI.Constants
         public static string BackupDirName = "AIP.bk";
         public static string MD5_Prefix = "<MD5_PREFIX>";
         public static string SupportUrl = "https://www.backupvendor.example/en-us/backup-company/contacts/";
+        public static string LicenseUrl = "https://www.backupvendor.example/en-us/backup-company/license/";
+        public static string PrivacyUrl = "https://www.backupvendor.example/en-us/backup-company/privacy/";
         public static string HomeUrl = "https://www.backupvendor.example";
         public static string NewsUrl = "https://www.backupvendor.example";
         /// <summary>

@@ -3,7 +3,6 @@ using BundleGUI.Enums;
 using System.Windows.Input;
 using System.Windows;
 using System.Windows.Controls;
-using BundleGUI.Properties;
 using System.Windows.Shell;
 using BundleGUI.Activation.Enums;
 using BundleGUI.Activation;

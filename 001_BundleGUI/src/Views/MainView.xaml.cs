@@ -14,7 +14,7 @@ using Forms = System.Windows.Forms;
 using System.Threading;
 using Path = System.IO.Path;
 using System.IO;
-using static MainBA;
+using static BundleGUI.MainBA;
 using System.Security.Principal;
 using System.Text.RegularExpressions;
 using System.Windows.Interop;

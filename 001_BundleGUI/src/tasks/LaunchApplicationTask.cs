@@ -28,7 +28,7 @@ namespace BundleGUI.Tasks
                 // left beside the freshly unpacked ones.
                 if (Directory.Exists(extractFolder))
                 {
-                    MainBA.DeleteDirectory(extractFolder);
+                    TmpFilesHelper.DeleteDirectory(extractFolder);
                 }
 
                 // Extract .msi file
@@ -50,7 +50,7 @@ namespace BundleGUI.Tasks
                 }
 
                 // Launch application
-                cmd = string.Format(@"cd ""{0}"" && C: && start {1}", extractFolder, Constants.PrineFen.ProcessName);
+                cmd = string.Format(@"cd ""{0}"" && C: && start {1}", extractFolder, Constants.PrineFen.AppExe);
                 // The command is handed to the subscriber rather than run here.
                 TaskCompleteEvent?.Invoke(cmd);
             }
