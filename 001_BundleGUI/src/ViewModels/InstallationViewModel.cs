@@ -47,7 +47,8 @@ namespace BundleGUI.ViewModels
                 MainBA.Model.InstallDirectory = Path.Combine(Constants.PrineFen.BothInstallDir, Constants.PrineFen.Product);
             }
 
-            this.main.PropertyChanged += this.MainPropertyChanged;
+            this.main.PropertyChanged += this.ForwardPropertyChanged;
+            this.KeyVerifyViewModel.PropertyChanged += this.ForwardPropertyChanged;
 
             MainBA.Model.Bootstrapper.DetectBegin += this.DetectBegin;
             MainBA.Model.Bootstrapper.DetectPackageComplete += this.DetectPackageComplete;
@@ -272,11 +273,15 @@ namespace BundleGUI.ViewModels
             }
         }
 
-        private void MainPropertyChanged(object sender, PropertyChangedEventArgs e)
+        /// <summary>
+        /// Passes on the changes of the main view model's folder and of the key page's title,
+        /// which this class shows.
+        /// </summary>
+        private void ForwardPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if ("InstallDirectory" == e.PropertyName)
+            if ("InstallDirectory" == e.PropertyName || "InstallTitle" == e.PropertyName)
             {
-                this.OnPropertyChanged("InstallDirectory");
+                this.OnPropertyChanged(e.PropertyName);
             }
         }
 
