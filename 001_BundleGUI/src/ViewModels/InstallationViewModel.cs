@@ -305,8 +305,9 @@ namespace BundleGUI.ViewModels
 
             this.KeyVerifyViewModel.IsCleanInstall = !installed;
             this.KeyVerifyViewModel.IsNSISAipInstalled = MainBA.Model.IsNSISAipInstalled;
-            this.Upgrade = installed && new Version(existedVersion) < MainBA.Model.Version;
-            if (installed && new Version(existedVersion) > MainBA.Model.Version)
+            int installedToBundle = installed ? new Version(existedVersion).CompareTo(MainBA.Model.Version) : 0;
+            this.Upgrade = installedToBundle < 0;
+            if (installedToBundle > 0)
             {
                 this.main.DetectState = DetectionState.Newer;
             }
