@@ -45,6 +45,7 @@ namespace BundleGUI.Activation
             if (activation != null)
             {
                 activation.dllInvokeHelper.Free();
+                activation = null;
             }
         }
 

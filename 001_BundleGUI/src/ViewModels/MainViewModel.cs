@@ -154,6 +154,15 @@ namespace BundleGUI.ViewModels {
             }
         }
 
+        /// <summary>
+        /// True while the installation has failed. InstallState raises a change for it.
+        /// </summary>
+        public bool FailedEnabled {
+            get {
+                return InstallState == InstallationState.Failed;
+            }
+        }
+
         public bool Canceled {
             get { return canceled; }
             set {

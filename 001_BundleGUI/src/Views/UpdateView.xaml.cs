@@ -17,6 +17,7 @@ namespace BundleGUI.Views
             {
                 MainBA.Model.Engine.CloseSplashScreen();
                 Localization.InitAppLanguage(this);
+                Localization.LoadCustomActionDialogLocaleString();
             };
             this.Closed += (sender, e) =>
             {

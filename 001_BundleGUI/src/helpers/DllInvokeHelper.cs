@@ -32,6 +32,7 @@ namespace BundleGUI.helpers
         public void Free()
         {
             FreeLibrary(hLib);
+            hLib = IntPtr.Zero;
         }
 
         /// <summary>
