@@ -29,7 +29,8 @@ namespace Program.Tests
         {
             using (var run = new ToolRun())
             {
-                string uninstaller = Uninstaller(run);
+                // This uninstaller also writes more output than a pipe holds.
+                string uninstaller = run.Script("uninstall.exe", "printf '%s\\n' \"$@\" > " + Path.Combine(run.Root, "args") + "; seq 1 100000");
                 WriteProductKey(run, uninstaller + " /X", uninstaller + " /Q");
 
                 run.RunTool(Exe, run.Root);
@@ -46,9 +47,9 @@ namespace Program.Tests
                 string uninstaller = Uninstaller(run);
                 WriteProductKey(run, uninstaller + " /X", uninstaller + " /Q");
 
-                run.RunTool(Exe, run.Root, "/S", "/norestart", "/s");
+                run.RunTool(Exe, run.Root, "/S", "/norestart", "/log=/tmp/setup.log", "/s");
 
-                Assert.Equal(new[] { "/Q", "/norestart", "/AipUninstall" }, File.ReadAllLines(Path.Combine(run.Root, "args")));
+                Assert.Equal(new[] { "/Q", "/norestart", "/log=/tmp/setup.log", "/AipUninstall" }, File.ReadAllLines(Path.Combine(run.Root, "args")));
             }
         }
 

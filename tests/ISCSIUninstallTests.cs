@@ -11,12 +11,12 @@ namespace Program.Tests
         private const string ServiceKey = @"SYSTEM\CurrentControlSet\Services\PriteFen\ISCSI";
         private const string ServiceKeyTmp = @"SYSTEM\CurrentControlSet\Services\PriteFen_tmp";
 
-        private static void WriteProductKey(ToolRun run, string uninstaller)
+        private static void WriteProductKey(ToolRun run, string uninstaller, string version = "1.0.2.155")
         {
             run.WriteKey(Constant.ISCSI_REGISTRY, new Dictionary<string, string>
             {
                 [Constant.UNINSTALL_KEY] = uninstaller,
-                [Constant.DISPLAY_VERSION] = "1.0.2.155",
+                [Constant.DISPLAY_VERSION] = version,
                 [Constant.USED_APPLICATION] = "1",
                 [Constant.INSTALL_LOCATION] = Path.Combine(run.Root, "install"),
             });
@@ -30,7 +30,8 @@ namespace Program.Tests
             using (var run = new ToolRun())
             {
                 string args = Path.Combine(run.Root, "args");
-                WriteProductKey(run, run.Script("uninstall.exe", "echo \"$*\" > " + args));
+                // The uninstaller also writes more output than a pipe holds.
+                WriteProductKey(run, run.Script("uninstall.exe", "echo \"$*\" > " + args + "; seq 1 100000"));
 
                 run.RunTool(Exe, run.Root, arguments);
 
@@ -79,6 +80,23 @@ namespace Program.Tests
                 Assert.Equal(service, run.ReadKey(ServiceKey));
                 Assert.Null(run.ReadKey(ServiceKeyTmp));
                 Assert.Equal("1", run.ReadKey(Constant.ISCSI_REGISTRY)[Constant.USED_APPLICATION]);
+            }
+        }
+
+        [Theory]
+        [InlineData("1.0.2.16", true)]
+        [InlineData("1.0.10.0", false)]
+        public void Fix155KeepsTheServiceKeyAsideOnlyUpToTheIssueVersion(string version, bool keptAside)
+        {
+            using (var run = new ToolRun())
+            {
+                run.WriteKey(ServiceKey, new Dictionary<string, string> { ["Start"] = "3" });
+                string seen = Path.Combine(run.Root, "seen");
+                WriteProductKey(run, run.Script("uninstall.exe", "test -d \"" + run.KeyDir(ServiceKeyTmp) + "\" && touch " + seen), version);
+
+                run.RunTool(Exe, run.Root, "/fix155");
+
+                Assert.Equal(keptAside, File.Exists(seen));
             }
         }
     }

@@ -40,6 +40,13 @@ namespace Program.Tests
             Assert.Equal("0.0.0.0", this.model.Aip5ProductExistedVersion);
             Assert.False(this.model.KeepSettings);
             Assert.False(this.model.IsNSISAipInstalled);
+            Assert.Equal("0.0.0.0", this.model.ProductExistedVersion);
+            Assert.False(this.model.IsAgent);
+            Assert.False(this.model.IsMountDriver);
+            Assert.False(this.model.IsTaskTray);
+            Assert.False(this.model.IsTrackingDriver);
+            Assert.False(this.model.IsConsole);
+            Assert.False(this.model.IsImageExplorer);
         }
 
         [Fact]

@@ -71,6 +71,8 @@ namespace BundleGUI
                 process.Start();
                 process.StandardInput.WriteLine(finalCmd);
                 process.StandardInput.AutoFlush = true;
+                process.BeginOutputReadLine();
+                process.BeginErrorReadLine();
                 process.WaitForExit();
             }
         }

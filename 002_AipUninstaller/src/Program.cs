@@ -28,9 +28,9 @@ namespace AipUninstaller
 
                 if (args.Length != 0 && !String.IsNullOrEmpty(uninstallString))
                 {
-                    // Every "/s" or "/S" is stripped from the joined options, including inside
-                    // other options, so it never reaches the uninstaller.
-                    var para = String.Join(" ", args).Replace("/s", "").Replace("/S","");
+                    // Every "/s" or "/S" option is left out of the joined options, so it never
+                    // reaches the uninstaller.
+                    var para = String.Join(" ", Array.FindAll(args, arg => arg.ToLower() != SILENT_MODE));
                     uninstallString = $"{uninstallString} {para}";
                 }
 
@@ -84,13 +84,16 @@ namespace AipUninstaller
                 p.StartInfo.FileName = processName;
                 p.StartInfo.Arguments = args;
                 p.StartInfo.UseShellExecute = false;
-                // Output is redirected but never read, so the tool only waits for exit.
+                // Output is redirected and read in the background, so a full pipe cannot stop the
+                // uninstaller while the tool waits for exit.
                 p.StartInfo.RedirectStandardInput = true;
                 p.StartInfo.RedirectStandardOutput = true;
                 p.StartInfo.RedirectStandardError = true;
                 p.StartInfo.CreateNoWindow = true;
                 p.StartInfo.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
                 p.Start();
+                p.BeginOutputReadLine();
+                p.BeginErrorReadLine();
                 p.WaitForExit();
             }
         }

@@ -58,8 +58,11 @@ namespace BundleGUI.Activation
         {
             var scope = new ManagementScope(WMI_PATH);
             var query = new ObjectQuery(queryStr);
-            var searcher = new ManagementObjectSearcher(scope, query);
-            return searcher.Get().Count;
+            using (var searcher = new ManagementObjectSearcher(scope, query))
+            using (var results = searcher.Get())
+            {
+                return results.Count;
+            }
         }
     }
 }

@@ -149,9 +149,9 @@ namespace BundleGUI.Models
         {
             get
             {
-                String uninstallStringValue = Engine.StringVariables[BurnBundleNSISProductExistedVersion];
                 if (IsNSISAipInstalled)
                 {
+                    String uninstallStringValue = Engine.StringVariables[BurnBundleNSISProductExistedVersion];
                     Engine.StringVariables[BurnBundleProductExistedVersion] = uninstallStringValue;
                 }
                 if (!Engine.StringVariables.Contains(BurnBundleProductExistedVersion))
@@ -366,9 +366,9 @@ namespace BundleGUI.Models
         {
             get
             {
-                String isAgent = Engine.StringVariables[BurnBundleNSISIsAgent];
                 if (IsNSISAipInstalled)
                 {
+                    String isAgent = Engine.StringVariables[BurnBundleNSISIsAgent];
                     Engine.StringVariables[BurnBundleIsAgent] = isAgent;
                 }
                 if (!Engine.StringVariables.Contains(BurnBundleIsAgent))
@@ -390,9 +390,9 @@ namespace BundleGUI.Models
         {
             get
             {
-                String isMountDriver = Engine.StringVariables[BurnBundleNSISIsMountDriver];
                 if (IsNSISAipInstalled)
                 {
+                    String isMountDriver = Engine.StringVariables[BurnBundleNSISIsMountDriver];
                     Engine.StringVariables[BurnBundleIsMountDriver] = isMountDriver;
                 }
                 if (!Engine.StringVariables.Contains(BurnBundleIsMountDriver))
@@ -413,9 +413,9 @@ namespace BundleGUI.Models
         {
             get
             {
-                String isTaskTray = Engine.StringVariables[BurnBundleNSISIsTaskTray];
                 if (IsNSISAipInstalled)
                 {
+                    String isTaskTray = Engine.StringVariables[BurnBundleNSISIsTaskTray];
                     Engine.StringVariables[BurnBundleIsTaskTray] = isTaskTray;
                 }
                 if (!Engine.StringVariables.Contains(BurnBundleIsTaskTray))
@@ -437,9 +437,9 @@ namespace BundleGUI.Models
         {
             get
             {
-                String isTrackingDriver = Engine.StringVariables[BurnBundleNSISIsTrackingDriver];
                 if (IsNSISAipInstalled)
                 {
+                    String isTrackingDriver = Engine.StringVariables[BurnBundleNSISIsTrackingDriver];
                     Engine.StringVariables[BurnBundleIsTrackingDriver] = isTrackingDriver;
                 }
                 if (!Engine.StringVariables.Contains(BurnBundleIsTrackingDriver))
@@ -460,9 +460,9 @@ namespace BundleGUI.Models
         {
             get
             {
-                String isConsole = Engine.StringVariables[BurnBundleNSISIsConsole];
                 if (IsNSISAipInstalled)
                 {
+                    String isConsole = Engine.StringVariables[BurnBundleNSISIsConsole];
                     Engine.StringVariables[BurnBundleIsConsole] = isConsole;
                 }
                 if (!Engine.StringVariables.Contains(BurnBundleIsConsole))
@@ -484,9 +484,9 @@ namespace BundleGUI.Models
         {
             get
             {
-                String isImageExplorer = Engine.StringVariables[BurnBundleNSISIsImageExplorer];
                 if (IsNSISAipInstalled)
                 {
+                    String isImageExplorer = Engine.StringVariables[BurnBundleNSISIsImageExplorer];
                     Engine.StringVariables[BurnBundleIsImageExplorer] = isImageExplorer;
                 }
                 if (!Engine.StringVariables.Contains(BurnBundleIsImageExplorer))

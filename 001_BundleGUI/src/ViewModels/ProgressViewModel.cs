@@ -241,7 +241,7 @@ namespace BundleGUI.ViewModels
 
                     if (e.Message.Contains(flagStr))
                     {
-                        msg = e.Message.Substring(0, e.Message.IndexOf(flagStr) + 1);
+                        msg = e.Message.Substring(0, e.Message.IndexOf(flagStr));
                     }
                     //设置PackageProgress的数据
                     this.PackageProgressSubMsg = msg;

@@ -708,6 +708,7 @@ namespace BundleGUI.Views
                 if (registryKey != null)
                 {
                     registryKey.SetValue("Enabled", 0);
+                    registryKey.Close();
                 }
             }
         }
@@ -723,6 +724,7 @@ namespace BundleGUI.Views
                 if (registryKey != null)
                 {
                     registryKey.SetValue("Enabled", 1);
+                    registryKey.Close();
                 }
             }
         }
@@ -808,9 +810,9 @@ namespace BundleGUI.Views
         private void MediaEl_MediaEnded(object sender, RoutedEventArgs e)
         {
             MediaElement mediaEl = (MediaElement)sender;
-            // Nudging the position one millisecond after it ends restarts playback, so the loading
-            // animation loops.
-            mediaEl.Position = mediaEl.Position.Add(TimeSpan.FromMilliseconds(1));
+            // Moving the position back to the start restarts playback, so the loading animation
+            // loops.
+            mediaEl.Position = TimeSpan.FromMilliseconds(1);
         }
 
         private void ExpandCmps_MouseLeftButtonUp(object sender, System.Windows.Input.MouseButtonEventArgs e) 

@@ -27,8 +27,9 @@ namespace BundleGUI.helpers
                 pro.StandardInput.WriteLine(fullcmd);
 
                 pro.StandardInput.AutoFlush = true;
-                // Output is read to the end before waiting, so a full output pipe cannot block the
-                // child. Only standard output is returned.
+                // Both outputs are read before waiting, so a full pipe cannot block the child.
+                // Only standard output is returned.
+                pro.BeginErrorReadLine();
                 string output = pro.StandardOutput.ReadToEnd();
                 pro.WaitForExit();
                 pro.Close();
@@ -52,6 +53,8 @@ namespace BundleGUI.helpers
                 pro.StandardInput.WriteLine(fullcmd);
 
                 pro.StandardInput.AutoFlush = true;
+                pro.BeginOutputReadLine();
+                pro.BeginErrorReadLine();
                 pro.WaitForExit();
                 // This is the exit code of cmd.exe itself.
                 int returnCode = pro.ExitCode;

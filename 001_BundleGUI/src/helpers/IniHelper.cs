@@ -6,7 +6,7 @@ namespace BundleGUI.helpers
     public static class IniHelper
     {
         [DllImport("kernel32")]
-        private static extern long WritePrivateProfileString(string section, string key, string val, string filePath);
+        private static extern int WritePrivateProfileString(string section, string key, string val, string filePath);
         [DllImport("kernel32")]
         private static extern long GetPrivateProfileString(string section, string key,string def, StringBuilder retVal, int size, string filePath);
 

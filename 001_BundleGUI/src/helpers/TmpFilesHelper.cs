@@ -116,10 +116,11 @@ namespace BundleGUI.helpers
 
             using (var stream = Application.GetResourceStream(new Uri($"pack://application:,,,/BundleGUI;component/Resources/images/{gifName}", UriKind.RelativeOrAbsolute)).Stream)
             {
-                // The resource is decoded and re-encoded as GIF rather than copied byte for byte.
-                var img = new System.Drawing.Bitmap(stream);
-                img.Save(tmpGifPath, System.Drawing.Imaging.ImageFormat.Gif);
-                img.Dispose();
+                // Copied byte for byte, so every frame of an animation is kept.
+                using (var file = File.Create(tmpGifPath))
+                {
+                    stream.CopyTo(file);
+                }
             }
             return tmpGifPath;
         }

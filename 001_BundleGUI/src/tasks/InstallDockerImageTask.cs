@@ -79,7 +79,7 @@ namespace BundleGUI.Tasks
                 }
 
                 // 执行脚本
-                string command = string.Format("chmod 777 {0} && {0} {1} {2}", remote_shell, remote_file, MainBA.Model.Version.ToString());
+                string command = string.Format("chmod 700 {0} && {0} {1} {2}", remote_shell, remote_file, MainBA.Model.Version.ToString());
                 ret = sshHelper.RunCommand(command);
                 if (ret != string.Empty)
                 {

@@ -59,7 +59,7 @@ namespace iSCSIUninstall
                     var app = sub.GetValue(Constant.USED_APPLICATION).ToString(); // app保持
                     var intall = sub.GetValue(Constant.INSTALL_LOCATION).ToString(); // installl保持
 
-                    if (0 >= String.CompareOrdinal(version, ISSUE_VERSION))
+                    if (0 >= new Version(version).CompareTo(new Version(ISSUE_VERSION)))
                     {
                         // Cleared before uninstalling; the original value is kept in app and
                         // restored afterwards.
@@ -67,14 +67,15 @@ namespace iSCSIUninstall
 
                         RunCmd(copyOldRegToTmp);
                         RunCmd(unCmd);
-                        // Polls every 3 seconds with no time limit, so this loop never ends while
-                        // the install folder still exists.
-                        while (System.IO.Directory.Exists(intall))
+                        // Polls every 3 seconds for at most 10 minutes, so an uninstaller that is
+                        // cancelled, fails or leaves files behind does not keep the key aside.
+                        var waitUntil = DateTime.UtcNow.AddMinutes(10);
+                        while (System.IO.Directory.Exists(intall) && DateTime.UtcNow < waitUntil)
                         {
                             System.Threading.Thread.Sleep(3000);
                         }
-                        // The backup is copied back only after the folder is gone, so the
-                        // uninstaller cannot delete the restored service key again.
+                        // The backup is copied back once the folder is gone, when the uninstaller
+                        // can no longer delete the restored service key, or once the wait has ended.
                         RunCmd(copyTmpToNew);
                         RunCmd(deleteTmp);
                         // CreateSubKey reopens or recreates the product key, which the uninstaller
@@ -111,6 +112,8 @@ namespace iSCSIUninstall
                 P.Start();
                 P.StandardInput.WriteLine(cmd);
                 P.StandardInput.AutoFlush = true;
+                P.BeginOutputReadLine();
+                P.BeginErrorReadLine();
                 P.WaitForExit();
             }
         }
