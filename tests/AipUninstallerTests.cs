@@ -9,11 +9,12 @@ namespace Program.Tests
         private const string Exe = "AipUninstaller.exe";
 
         /// <summary>
-        /// The uninstaller stand-in records the arguments it got, one a line.
+        /// The uninstaller stand-in records the arguments it got, one a line, and then writes more
+        /// output than a pipe holds.
         /// </summary>
         private static string Uninstaller(ToolRun run)
         {
-            return run.Script("uninstall.exe", "printf '%s\\n' \"$@\" > " + Path.Combine(run.Root, "args"));
+            return run.Script("uninstall.exe", "printf '%s\\n' \"$@\" > " + Path.Combine(run.Root, "args") + "; seq 1 100000");
         }
 
         private static void WriteProductKey(ToolRun run, string uninstall, string quietUninstall)
@@ -29,8 +30,7 @@ namespace Program.Tests
         {
             using (var run = new ToolRun())
             {
-                // This uninstaller also writes more output than a pipe holds.
-                string uninstaller = run.Script("uninstall.exe", "printf '%s\\n' \"$@\" > " + Path.Combine(run.Root, "args") + "; seq 1 100000");
+                string uninstaller = Uninstaller(run);
                 WriteProductKey(run, uninstaller + " /X", uninstaller + " /Q");
 
                 run.RunTool(Exe, run.Root);
