@@ -151,8 +151,8 @@ namespace BundleGUI.Models
             {
                 if (IsNSISAipInstalled)
                 {
-                    String uninstallStringValue = Engine.StringVariables[BurnBundleNSISProductExistedVersion];
-                    Engine.StringVariables[BurnBundleProductExistedVersion] = uninstallStringValue;
+                    String productExistedVersion = Engine.StringVariables[BurnBundleNSISProductExistedVersion];
+                    Engine.StringVariables[BurnBundleProductExistedVersion] = productExistedVersion;
                 }
                 if (!Engine.StringVariables.Contains(BurnBundleProductExistedVersion))
                 {

@@ -49,15 +49,15 @@ namespace BundleGUI.tasks
                 // of a second, it gives repeated runs with the same key different names.
                 string serial = string.Format("{0}#{1}", _key, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss:ffff"));
                 string fileName = string.Format("ActiveImage Protector 2022 Setup-{0}.msi", EncryptHelper.MelnoniaAESEncrypt(serial));
-                string desktopFienPath = Path.Combine(desktop, fileName);
+                string desktopFilePath = Path.Combine(desktop, fileName);
 
                 // File.Copy without overwrite throws when the target exists, so a file of the same
                 // name is deleted first.
-                if (File.Exists(desktopFienPath))
+                if (File.Exists(desktopFilePath))
                 {
-                    File.Delete(desktopFienPath);
+                    File.Delete(desktopFilePath);
                 }
-                File.Copy(tempInstallerPath, desktopFienPath);
+                File.Copy(tempInstallerPath, desktopFilePath);
                 TaskCompleteEvent?.Invoke();
             }
             catch (Exception ex)
