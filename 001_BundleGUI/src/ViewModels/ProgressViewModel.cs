@@ -205,8 +205,7 @@ namespace BundleGUI.ViewModels
 
                 //设置EntireProgress的数据
                 this.EntireProgressMsg = main.InstallationViewModel.IsInstall ? main.GetLocalizationValue("InstallProgress") : main.GetLocalizationValue("UninstallProgress");
-                string msg = string.Empty;
-                msg += main.InstallationViewModel.IsInstall ? main.GetLocalizationValue("Installing") + "..." : main.GetLocalizationValue("Uninstalling") + "...";
+                string msg = main.InstallationViewModel.IsInstall ? main.GetLocalizationValue("Installing") + "..." : main.GetLocalizationValue("Uninstalling") + "...";
                 this.EntireProgressSubMsg = msg;
 
                 //设置PackageProgress的数据
@@ -331,8 +330,7 @@ namespace BundleGUI.ViewModels
         {
             //设置EntireProgress的数据
             this.EntireProgressMsg = main.InstallationViewModel.IsInstall ? main.GetLocalizationValue("InstallProgress") : main.GetLocalizationValue("UninstallProgress");
-            string msg = string.Empty;
-            msg += main.InstallationViewModel.IsInstall ? main.GetLocalizationValue("Installing") + "..." : main.GetLocalizationValue("Uninstalling") + "...";
+            string msg = main.InstallationViewModel.IsInstall ? main.GetLocalizationValue("Installing") + "..." : main.GetLocalizationValue("Uninstalling") + "...";
             this.EntireProgressSubMsg = msg;
 
             //设置PackageProgress的数据
@@ -346,8 +344,7 @@ namespace BundleGUI.ViewModels
         {
             //设置PackageProgress的数据
             PackageProgress = 0;
-            string message = string.Empty;
-            message += main.InstallationViewModel.IsInstall ? main.GetLocalizationValue("Installing") + " ": main.GetLocalizationValue("Uninstalling") + " ";
+            string message = main.InstallationViewModel.IsInstall ? main.GetLocalizationValue("Installing") + " ": main.GetLocalizationValue("Uninstalling") + " ";
             message += e.PackageId;
             this.EntireProgressSubMsg = message;
             this.PackageProgressMsg = message;

@@ -197,7 +197,7 @@ namespace BundleGUI.Views
         {
             var _textBox = sender as TextBox;
             // Reset the isPasting flag after paste action
-            if (Convert.ToInt32(_textBox.Text.Length) != 6)
+            if (_textBox.Text.Length != 6)
             {
                 this.isPasting = false;
             }
