@@ -56,25 +56,7 @@ namespace BundleGUI
 
         public static void RunCmd(string cmdStr)
         {
-            using (var process = new Process())
-            {
-                // Without "&exit", cmd would keep reading the redirected input after the command,
-                // and WaitForExit would not return.
-                string finalCmd = String.Format("{0} {1}", cmdStr, "&exit");
-                process.StartInfo.FileName = "cmd.exe";
-                process.StartInfo.UseShellExecute = false;
-                process.StartInfo.RedirectStandardInput = true;
-                process.StartInfo.RedirectStandardOutput = true;
-                process.StartInfo.RedirectStandardError = true;
-                process.StartInfo.CreateNoWindow = true;
-
-                process.Start();
-                process.StandardInput.WriteLine(finalCmd);
-                process.StandardInput.AutoFlush = true;
-                process.BeginOutputReadLine();
-                process.BeginErrorReadLine();
-                process.WaitForExit();
-            }
+            CmdHelper.RunCmdGetExitCode(cmdStr);
         }
 
         public static void Plan(LaunchAction action)
